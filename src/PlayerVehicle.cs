@@ -131,6 +131,7 @@ public class PlayerVehicle : MonoBehaviour
     {
         initialWheels = wheelTransforms[0].renderer.material;
         physProtector = gameObject.GetComponent<DontGoThroughThings>();
+        audioSource = gameObject.GetComponent<AudioSource>();
         leftTrailPos = leftTrail.transform.localPosition;
         rightTrailPos = rightTrail.transform.localPosition;
 
