@@ -165,6 +165,7 @@ namespace UnityEngine
             set { localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value; }
         }
 
+        public Transform root { get { return parent == null ? this : parent.root; } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }

@@ -54,11 +54,12 @@ namespace UnityEngine
             }
         }
 
-        // Casts along the wheel's down axis, suspension plus radius long, against all layers.
+        // Casts along the wheel's down axis, suspension plus radius long, against all layers but not against the
+        // colliders of its own car.
         public bool GetGroundHit(out WheelHit hit)
         {
             RaycastHit ground;
-            bool grounded = Physics.Raycast(transform.position, -transform.up, out ground, suspensionDistance + radius, ~0);
+            bool grounded = Physics.Cast(transform.position, -transform.up, out ground, suspensionDistance + radius, ~0, transform.root);
             hit = new WheelHit { point = ground.point };
             return grounded;
         }
@@ -104,11 +105,16 @@ namespace UnityEngine
         // origin is not hit.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
+            return Cast(origin, direction, out hitInfo, maxDistance, layerMask, null);
+        }
+
+        internal static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, Transform ignoredRoot)
+        {
             hitInfo = new RaycastHit { distance = maxDistance };
             Vector3 dir = direction.normalized;
             foreach (BoxCollider box in Engine.Components<BoxCollider>())
             {
-                if (!box.enabled || box.isTrigger || (layerMask & (1 << box.gameObject.layer)) == 0)
+                if (!box.enabled || box.isTrigger || (layerMask & (1 << box.gameObject.layer)) == 0 || box.transform.root == ignoredRoot)
                     continue;
                 Vector3 min = box.min, max = box.max;
                 float near = 0f, far = hitInfo.distance;
