@@ -149,15 +149,7 @@ namespace UnityEngine
     {
         public float r, g, b, a;
 
-        public Color(float r, float g, float b, float a)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
-
-        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
+        public static Color red { get { return new Color { r = 1f, a = 1f }; } }
+        public static Color magenta { get { return new Color { r = 1f, b = 1f, a = 1f }; } }
     }
 }

@@ -17,19 +17,11 @@ namespace UnityEngine
             return copy;
         }
 
+        // Only components are destroyed here.
         public static void Destroy(Object obj)
         {
-            GameObject gameObject = obj as GameObject;
-            if (gameObject == null)
-            {
-                Component component = (Component)obj;
-                component.gameObject.components.Remove(component);
-                return;
-            }
-            foreach (Transform child in gameObject.transform.children.ToArray())
-                Destroy(child.gameObject);
-            gameObject.transform.parent = null;
-            Engine.objects.Remove(gameObject);
+            Component component = (Component)obj;
+            component.gameObject.components.Remove(component);
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -95,7 +87,7 @@ namespace UnityEngine
             copy.transform.localRotation = transform.localRotation;
             foreach (Component component in components.Skip(1))
                 copy.Attach(component.Clone());
-            foreach (Transform child in transform.children.ToArray())
+            foreach (Transform child in transform.children)
                 child.gameObject.Copy(copy.transform);
             return copy;
         }
@@ -170,7 +162,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public void Rotate(Vector3 eulerAngles, Space relativeTo)
         {

@@ -28,7 +28,7 @@ namespace UnityEngine
 
     public struct WheelFrictionCurve
     {
-        public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness;
+        public float extremumSlip, extremumValue, asymptoteSlip, stiffness;
     }
 
     public struct WheelHit
