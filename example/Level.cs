@@ -121,7 +121,7 @@ public static class Level
 		Vector3 position = car.transform.position;
 		position.y = RideHeight;
 		car.transform.position = position;
-		foreach (WheelCollider wheel in new[] { car.FrontLeftWheel, car.FrontRightWheel, car.BackLeftWheel, car.BackRightWheel })
+		foreach (WheelCollider wheel in Wheels(car))
 			if (wheel.isGrounded)
 				wheel.rpm = speed * 60f / (2f * Mathf.PI * wheel.radius);
 	}
@@ -134,6 +134,12 @@ public static class Level
 		velocity.y = Gravity * (seconds / 2f - elapsed);
 		car.rigidbody.velocity = velocity;
 		car.rigidbody.angularVelocity = elapsed < seconds / 2f ? Vector3.zero : turn * (Mathf.Deg2Rad * 2f / seconds);
+	}
+
+	// FL, FR, BL, BR
+	public static WheelCollider[] Wheels(PlayerVehicle car)
+	{
+		return new[] { car.FrontLeftWheel, car.FrontRightWheel, car.BackLeftWheel, car.BackRightWheel };
 	}
 
 	private static GameObject Box(string name, Vector3 position, Vector3 size)

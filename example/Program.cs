@@ -49,7 +49,7 @@ public static class Program
 	private static float Drive(PlayerVehicle car, float speed)
 	{
 		speed -= speed * Mathf.Abs(speed) * Drag * Level.FrameTime;
-		foreach (WheelCollider wheel in new[] { car.FrontLeftWheel, car.FrontRightWheel, car.BackLeftWheel, car.BackRightWheel })
+		foreach (WheelCollider wheel in Level.Wheels(car))
 		{
 			speed += wheel.motorTorque / Mass * Level.FrameTime;
 			speed = Mathf.MoveTowards(speed, 0f, wheel.brakeTorque / Mass * Level.FrameTime);

@@ -30,7 +30,7 @@ public class DrivingTests : LevelTest
 		// above 1400 wheel RPM the motor is cut
 		Play(0.02f, () => Level.Roll(car, 63f));
 		Assert.True(car.FrontLeftWheel.rpm > 1400f);
-		Assert.All(Wheels, w => Assert.Equal(0f, w.motorTorque));
+		Assert.All(Level.Wheels(car), w => Assert.Equal(0f, w.motorTorque));
 	}
 
 	[Fact]
@@ -149,7 +149,7 @@ public class DrivingTests : LevelTest
 		Assert.False(EffectManager.IsEffectPlaying(trail, car.trailHolderRight));
 		Assert.False(EffectManager.IsEffectPlaying(trail, car.trailHolderLeft));
 		car.ReleaseBrake();
-		Assert.All(Wheels, w => Assert.Equal(10f, w.brakeTorque));
+		Assert.All(Level.Wheels(car), w => Assert.Equal(10f, w.brakeTorque));
 	}
 
 	[Fact]
@@ -163,7 +163,7 @@ public class DrivingTests : LevelTest
 		Assert.Equal(1f, car.FrontLeftWheel.steerAngle, 4);
 		Assert.Equal(-1f, car.BackLeftWheel.steerAngle, 4);
 		car.AddWheelTurnSpin(500f, 5f);
-		Assert.Equal(new[] { 5f, 5f, -5f, -5f }, Wheels.Select(w => w.steerAngle));
+		Assert.Equal(new[] { 5f, 5f, -5f, -5f }, Level.Wheels(car).Select(w => w.steerAngle));
 
 		// the wheelie assist pushes the front up every frame
 		controls.wheelie = true;

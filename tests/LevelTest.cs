@@ -22,9 +22,4 @@ public abstract class LevelTest
 			Engine.Step(frameTime);
 		}
 	}
-
-	protected WheelCollider[] Wheels
-	{
-		get { return new[] { car.FrontLeftWheel, car.FrontRightWheel, car.BackLeftWheel, car.BackRightWheel }; }
-	}
 }
