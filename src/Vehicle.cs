@@ -10,19 +10,18 @@ public class Vehicle : MonoBehaviour
 	public GameObject cameraTargetReverse;
 	// the pose of the camera fixed to the car
 	public Transform cameraTransform2;
-	// true while the chassis touches another collider
-	public bool chassisCollision;
 	private int contacts;
+
+	// true while the chassis touches another collider
+	public bool chassisCollision { get { return contacts > 0; } }
 
 	void OnCollisionEnter(Collision collision)
 	{
 		contacts++;
-		chassisCollision = true;
 	}
 
 	void OnCollisionExit(Collision collision)
 	{
 		contacts--;
-		chassisCollision = contacts > 0;
 	}
 }
