@@ -19,8 +19,9 @@ namespace UnityEngine
 
         internal bool Overlaps(BoxCollider other)
         {
+            Vector3 min = this.min, max = this.max, otherMin = other.min, otherMax = other.max;
             for (int i = 0; i < 3; i++)
-                if (min[i] >= other.max[i] || other.min[i] >= max[i])
+                if (min[i] >= otherMax[i] || otherMin[i] >= max[i])
                     return false;
             return true;
         }
