@@ -391,8 +391,10 @@ public class PlayerVehicle : MonoBehaviour
         }
         else
         {
-            // Outside the action phase the engine track is stopped every frame.
+            // Outside the action phase the engine track is stopped every frame, and the first
+            // action frame after it starts one again.
             if (SoundManager.Instance.GetMusicState()) SoundManager.Instance.StopMusic();
+            soundState = -1;
         }
 
         float teslaGround = 1f;
@@ -728,8 +730,8 @@ public class PlayerVehicle : MonoBehaviour
 		if (Singleton<GameManager>.Instance.accelerating
 		    || (Singleton<GameManager>.Instance.nitro && nitro > 0f))
 		{
-            // soundState starts at -1, so the first frame always starts one engine track, and a
-            // track restarts only when the state changes.
+            // soundState is -1 at the start and after leaving the action phase, so the first frame
+            // always starts one engine track, and a track restarts only when the state changes.
             if (soundState != 1)
             {
                 SoundManager.Instance.PlayMusic("engine_accelerate", (Singleton<GameManager>.Instance.soundVolume));
@@ -961,7 +963,7 @@ public class PlayerVehicle : MonoBehaviour
                 // torque and turns on the brake light.
                 if (FrontLeftWheel.rpm < 0)
                 {
-                    wfc.stiffness = Mathf.Lerp(initialSidewaysFriction.stiffness, 0.04f, FrontLeftWheel.rpm / 600f * Mathf.Clamp01(Mathf.Abs(FrontLeftWheel.steerAngle/4f)));
+                    wfc.stiffness = Mathf.Lerp(initialSidewaysFriction.stiffness, 0.04f, -FrontLeftWheel.rpm / 600f * Mathf.Clamp01(Mathf.Abs(FrontLeftWheel.steerAngle/4f)));
                     FrontLeftWheel.sidewaysFriction = wfc;
                     FrontRightWheel.sidewaysFriction = wfc;
                     BackLeftWheel.sidewaysFriction = wfc;
@@ -1092,8 +1094,10 @@ public class PlayerVehicle : MonoBehaviour
                 SoundManager.Instance.StopLoopedSound();
                 playingSound = false;
             }
+			FrontLeftWheel.brakeTorque = DEFAULT_BRAKE_TORQUE;
 			BackLeftWheel.brakeTorque = DEFAULT_BRAKE_TORQUE;
 			FrontRightWheel.brakeTorque = DEFAULT_BRAKE_TORQUE;
+			BackRightWheel.brakeTorque = DEFAULT_BRAKE_TORQUE;
 			
 			// отжали газ!
 			FrontLeftWheel.motorTorque = 0f;

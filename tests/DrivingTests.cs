@@ -52,6 +52,11 @@ public class DrivingTests : LevelTest
 		carSound.Stop();
 		Play(0.1f, () => Level.Roll(car, 10f));
 		Assert.False(carSound.isPlaying);
+		// letting go of the gas sets all four brakes back to the default
+		controls.accelerating = false;
+		Play(0.02f, () => Level.Roll(car, 10f));
+		Assert.All(Level.Wheels(car), w => Assert.Equal(10f, w.brakeTorque));
+		controls.accelerating = true;
 
 		Play(0.02f, () => Level.Roll(car, -5f));
 		Assert.Equal(3, controls.GetCurrentCameraIndex());
