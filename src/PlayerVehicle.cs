@@ -73,7 +73,7 @@ public class PlayerVehicle : MonoBehaviour
 	private int soundGear = 0;
 
 	private float brakePower = 0f;
-	private bool bakePressed = false;
+	private bool brakePressed = false;
 
     private float MaxWheelRPM = 1400f;
     private float MinWheelRPMForSound = 20f;
@@ -559,7 +559,7 @@ public class PlayerVehicle : MonoBehaviour
 		SoundManager.Instance.PlaySound("brakes", gameObject);
 		SoundManager.Instance.StopLoopedSound();
 		playingSound = false;
-		bakePressed = true;
+		brakePressed = true;
 	}
 
 	private void Brake()
@@ -654,7 +654,7 @@ public class PlayerVehicle : MonoBehaviour
 		BackLeftWheel.brakeTorque = DEFAULT_BRAKE_TORQUE;
 		BackRightWheel.brakeTorque = DEFAULT_BRAKE_TORQUE;
 		brakePower = 0f;
-		bakePressed = false;
+		brakePressed = false;
 	}
 	
 	public float GetRPM() { return EngineRPM; }
