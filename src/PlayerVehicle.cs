@@ -397,10 +397,10 @@ public class PlayerVehicle : MonoBehaviour
             soundState = -1;
         }
 
-        float teslaGround = 1f;
-        float teslaGround2 = 1f;
-        float teslaGround3 = 1f;
-        float teslaGround4 = 1f;
+        float frontLeftIceSteer = 1f;
+        float frontRightIceSteer = 1f;
+        float backRightIceSteer = 1f;
+        float backLeftIceSteer = 1f;
 
         //проверка льда
         
@@ -428,7 +428,7 @@ public class PlayerVehicle : MonoBehaviour
             if (hit.transform.tag == "Ice")
             {
                 SetupWheelFriction(FrontLeftWheel, iceForwardFriction, iceSidewaysFriction);
-                teslaGround = 2f;
+                frontLeftIceSteer = 2f;
             }
         }
         else
@@ -448,7 +448,7 @@ public class PlayerVehicle : MonoBehaviour
             if (hit.transform.tag == "Ice")
             {
                 SetupWheelFriction(FrontRightWheel, iceForwardFriction, iceSidewaysFriction);
-                teslaGround2 = 2f;
+                frontRightIceSteer = 2f;
             }
         }
         else
@@ -468,7 +468,7 @@ public class PlayerVehicle : MonoBehaviour
             if (hit.transform.tag == "Ice")
             {
                 SetupWheelFriction(BackLeftWheel, iceForwardFriction, iceSidewaysFriction);
-                teslaGround4 = 2f;
+                backLeftIceSteer = 2f;
             }
         }
         else
@@ -488,7 +488,7 @@ public class PlayerVehicle : MonoBehaviour
             if (hit.transform.tag == "Ice")
             {
                 SetupWheelFriction(BackRightWheel, iceForwardFriction, iceSidewaysFriction);
-                teslaGround3 = 2f;
+                backRightIceSteer = 2f;
             }
         }
         else
@@ -505,18 +505,18 @@ public class PlayerVehicle : MonoBehaviour
             float toSteer = Mathf.Clamp(1f - Mathf.Clamp01(Mathf.Abs(EngineRPM) / 3600f), .1f, 1f);
             // Ice on a wheel's side doubles that side's steering. These assignments replace the
             // steer angle every frame.
-            FrontLeftWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * toSteer * teslaGround);
-            FrontRightWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * toSteer * teslaGround2);
-            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * toSteer * teslaGround * .5f;
-            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * toSteer * teslaGround2 * .5f;
+            FrontLeftWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * toSteer * frontLeftIceSteer);
+            FrontRightWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * toSteer * frontRightIceSteer);
+            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * toSteer * frontLeftIceSteer * .5f;
+            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * toSteer * frontRightIceSteer * .5f;
         }
         else
         {
             // In reverse the front steering is halved and does not fade with RPM.
-            FrontLeftWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * teslaGround) * .5f;
-            FrontRightWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * teslaGround2) * .5f;
-            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * teslaGround * .5f;
-            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * teslaGround2 * .5f;
+            FrontLeftWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * frontLeftIceSteer) * .5f;
+            FrontRightWheel.steerAngle = -(STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * frontRightIceSteer) * .5f;
+            BackLeftWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * frontLeftIceSteer * .5f;
+            BackRightWheel.steerAngle = STEER_ADJUSTMENT_FACTOR * GameManager.Instance.steer * frontRightIceSteer * .5f;
         }
 	}
 
@@ -760,12 +760,12 @@ public class PlayerVehicle : MonoBehaviour
         // Engine pitch runs from 0.6 at rest to about 0.93 at 1400 wheel RPM.
         SoundManager.Instance.UpdateMusicPitch(0.6f + Mathf.Abs(FrontLeftWheel.rpm/ MaxWheelRPM/ 3f));
 
-        bool teslaSpinOut = false;
+        bool wheelieAssist = false;
         
         // при высоких передачах используется алгоритм стабилизации автомобиля
-        teslaSpinOut = Singleton<GameManager>.Instance.wheelie && groundFlag >= 2;
+        wheelieAssist = Singleton<GameManager>.Instance.wheelie && groundFlag >= 2;
 
-        if (teslaSpinOut)
+        if (wheelieAssist)
         {
             float doter = 3f;
 
