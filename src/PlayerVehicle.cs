@@ -236,20 +236,20 @@ public class PlayerVehicle : MonoBehaviour
                     // value. Sliding sideways (dot 0) gives 1.05, which Lerp clamps to 1, so
                     // stiffness becomes 0. A zero velocity normalizes to zero, which counts as
                     // sideways.
-                    float comparison = (1.05f - Mathf.Clamp01((float)lastGroundFlag / 4f)) * (1f - Mathf.Abs(Vector3.Dot(Vector3.Normalize(rigidbody.velocity), transform.forward)) / 4f);
-                    wfc.stiffness = Mathf.Lerp(initialSidewaysFriction.stiffness, 0f, comparison);
+                    float gripLoss = (1.05f - Mathf.Clamp01((float)lastGroundFlag / 4f)) * (1f - Mathf.Abs(Vector3.Dot(Vector3.Normalize(rigidbody.velocity), transform.forward)) / 4f);
+                    wfc.stiffness = Mathf.Lerp(initialSidewaysFriction.stiffness, 0f, gripLoss);
 
                     FrontLeftWheel.sidewaysFriction = BackRightWheel.sidewaysFriction =
                         BackLeftWheel.sidewaysFriction = FrontRightWheel.sidewaysFriction = wfc;
 
                     wfc = FrontLeftWheel.forwardFriction;
-                    comparison = (1.05f - Mathf.Clamp01((float)lastGroundFlag / 4f)) *
+                    gripLoss = (1.05f - Mathf.Clamp01((float)lastGroundFlag / 4f)) *
                         (1f - Mathf.Abs(Vector3.Dot(Vector3.Normalize(rigidbody.velocity), transform.forward)) / 2f);
                     // The factor of 4 makes forward grip drop harder than sideways grip. Landing
                     // straight from full air gives 1.05 * 0.5 * 4 = 2.1, clamped to 1, so forward
                     // stiffness becomes 0. Going from three wheels to four gives 0.3 * 0.5 * 4 =
                     // 0.6, which leaves 40% of the initial stiffness.
-                    wfc.stiffness = Mathf.Lerp(initialForwardFriction.stiffness, 0f, comparison * 4);
+                    wfc.stiffness = Mathf.Lerp(initialForwardFriction.stiffness, 0f, gripLoss * 4);
 
                     FrontLeftWheel.forwardFriction = BackRightWheel.forwardFriction =
                         BackLeftWheel.forwardFriction = FrontRightWheel.forwardFriction = wfc;
@@ -411,7 +411,7 @@ public class PlayerVehicle : MonoBehaviour
 
         // This is 1 when upright and 0 on the side, so an airborne wheel hangs down less as the
         // car tilts.
-        float doter = Vector3.Dot(Vector3.up, transform.up);
+        float upright = Vector3.Dot(Vector3.up, transform.up);
 
 
         // The ray reaches twice the suspension plus the radius. The wheel mesh is set at
@@ -434,7 +434,7 @@ public class PlayerVehicle : MonoBehaviour
         else
         {
             wheelTransforms[0].position = Vector3.Lerp(wheelTransforms[0].position,
-                FrontLeftWheel.transform.position - transform.up * FrontLeftWheel.suspensionDistance * doter,
+                FrontLeftWheel.transform.position - transform.up * FrontLeftWheel.suspensionDistance * upright,
                 Time.deltaTime * 20f);
         }
 
@@ -454,7 +454,7 @@ public class PlayerVehicle : MonoBehaviour
         else
         {
             wheelTransforms[1].position = Vector3.Lerp(wheelTransforms[1].position,
-                FrontRightWheel.transform.position - transform.up * FrontRightWheel.suspensionDistance * doter,
+                FrontRightWheel.transform.position - transform.up * FrontRightWheel.suspensionDistance * upright,
                 Time.deltaTime * 20f);
         }
 
@@ -474,7 +474,7 @@ public class PlayerVehicle : MonoBehaviour
         else
         {
             wheelTransforms[2].position = Vector3.Lerp(wheelTransforms[2].position,
-                BackLeftWheel.transform.position - transform.up * BackLeftWheel.suspensionDistance * doter,
+                BackLeftWheel.transform.position - transform.up * BackLeftWheel.suspensionDistance * upright,
                 Time.deltaTime * 20f);
         }
 
@@ -494,7 +494,7 @@ public class PlayerVehicle : MonoBehaviour
         else
         {
             wheelTransforms[3].position = Vector3.Lerp(wheelTransforms[3].position,
-                BackRightWheel.transform.position - transform.up * BackRightWheel.suspensionDistance * doter,
+                BackRightWheel.transform.position - transform.up * BackRightWheel.suspensionDistance * upright,
                 Time.deltaTime * 20f);
         }
 
@@ -797,26 +797,26 @@ public class PlayerVehicle : MonoBehaviour
         float br = 1f;
 
         WheelHit hit = new WheelHit();
-        bool flg = FrontLeftWheel.GetGroundHit(out hit);
-        if (flg)
+        bool grounded = FrontLeftWheel.GetGroundHit(out hit);
+        if (grounded)
         {
             Vector3 v = FrontLeftWheel.transform.InverseTransformPoint(hit.point);
             fl = (-v.y - FrontLeftWheel.radius) / FrontLeftWheel.suspensionDistance;
         }
-        flg = FrontRightWheel.GetGroundHit(out hit);
-        if (flg)
+        grounded = FrontRightWheel.GetGroundHit(out hit);
+        if (grounded)
         {
             Vector3 v = FrontRightWheel.transform.InverseTransformPoint(hit.point);
             fr = (-v.y - FrontRightWheel.radius) / FrontRightWheel.suspensionDistance;
         }
-        flg = BackLeftWheel.GetGroundHit(out hit);
-        if (flg)
+        grounded = BackLeftWheel.GetGroundHit(out hit);
+        if (grounded)
         {
             Vector3 v = BackLeftWheel.transform.InverseTransformPoint(hit.point);
             bl = (-v.y - BackLeftWheel.radius) / BackLeftWheel.suspensionDistance;
         }
-        flg = BackRightWheel.GetGroundHit(out hit);
-        if (flg)
+        grounded = BackRightWheel.GetGroundHit(out hit);
+        if (grounded)
         {
             Vector3 v = BackRightWheel.transform.InverseTransformPoint(hit.point);
             br = (-v.y - BackRightWheel.radius) / BackRightWheel.suspensionDistance;
@@ -899,7 +899,7 @@ public class PlayerVehicle : MonoBehaviour
             else
             {
                 nitroMP = 1;
-                for (int ee = 0; ee < nitroParticles.Length; ee++) nitroParticles[ee].Stop();
+                for (int e = 0; e < nitroParticles.Length; e++) nitroParticles[e].Stop();
             }
             // Если машинка медленно стоит - сбрасывать ее алгоритмом, если стоит в воздухе - тоже
             float magnitude = rigidbody.velocity.magnitude;
@@ -1119,7 +1119,7 @@ public class PlayerVehicle : MonoBehaviour
         groundFlag = 0;
         groundFlag += FrontLeftWheel.isGrounded ? 1 : 0;
         groundFlag += FrontRightWheel.isGrounded ? 1 : 0;
-        int wfp1 = groundFlag;
+        int frontGroundFlag = groundFlag;
         wheelieFlag = 0;
         groundFlag += BackLeftWheel.isGrounded ? 1 : 0;
         groundFlag += BackRightWheel.isGrounded ? 1 : 0;
@@ -1148,7 +1148,7 @@ public class PlayerVehicle : MonoBehaviour
 
         // The wheelieFlag count started at 0, so it now equals all grounded wheels. Both fronts up
         // and both rears down is the only wheelie pose, and it is timed only above 3 m/s.
-        if (wfp1 == 0 && wheelieFlag == 2)
+        if (frontGroundFlag == 0 && wheelieFlag == 2)
         {
             if (rigidbody.velocity.magnitude > 3)
             {
