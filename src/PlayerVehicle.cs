@@ -236,14 +236,14 @@ public class PlayerVehicle : MonoBehaviour
                     // value. Sliding sideways (dot 0) gives 1.05, which Lerp clamps to 1, so
                     // stiffness becomes 0. A zero velocity normalizes to zero, which counts as
                     // sideways.
-                    float gripLoss = (1.05f - Mathf.Clamp01((float)lastGroundFlag / 4f)) * (1f - Mathf.Abs(Vector3.Dot(Vector3.Normalize(rigidbody.velocity), transform.forward)) / 4f);
+                    float gripLoss = (1.05f - Mathf.Clamp01(lastGroundFlag / 4f)) * (1f - Mathf.Abs(Vector3.Dot(Vector3.Normalize(rigidbody.velocity), transform.forward)) / 4f);
                     wfc.stiffness = Mathf.Lerp(initialSidewaysFriction.stiffness, 0f, gripLoss);
 
                     FrontLeftWheel.sidewaysFriction = BackRightWheel.sidewaysFriction =
                         BackLeftWheel.sidewaysFriction = FrontRightWheel.sidewaysFriction = wfc;
 
                     wfc = FrontLeftWheel.forwardFriction;
-                    gripLoss = (1.05f - Mathf.Clamp01((float)lastGroundFlag / 4f)) *
+                    gripLoss = (1.05f - Mathf.Clamp01(lastGroundFlag / 4f)) *
                         (1f - Mathf.Abs(Vector3.Dot(Vector3.Normalize(rigidbody.velocity), transform.forward)) / 2f);
                     // The factor of 4 makes forward grip drop harder than sideways grip. Landing
                     // straight from full air gives 1.05 * 0.5 * 4 = 2.1, clamped to 1, so forward
@@ -407,7 +407,7 @@ public class PlayerVehicle : MonoBehaviour
 
         
 
-        RaycastHit hit = new RaycastHit();
+        RaycastHit hit;
 
         // This is 1 when upright and 0 on the side, so an airborne wheel hangs down less as the
         // car tilts.
@@ -760,24 +760,13 @@ public class PlayerVehicle : MonoBehaviour
         // Engine pitch runs from 0.6 at rest to about 0.93 at 1400 wheel RPM.
         SoundManager.Instance.UpdateMusicPitch(0.6f + Mathf.Abs(FrontLeftWheel.rpm/ MaxWheelRPM/ 3f));
 
-        bool wheelieAssist = false;
-        
         // при высоких передачах используется алгоритм стабилизации автомобиля
-        wheelieAssist = Singleton<GameManager>.Instance.wheelie && groundFlag >= 2;
+        bool wheelieAssist = Singleton<GameManager>.Instance.wheelie && groundFlag >= 2;
 
         if (wheelieAssist)
         {
-            float doter = 3f;
-
-            doter *= 1 - Mathf.Clamp01(rigidbody.velocity.magnitude / 220f);
-            // формула силы трения. чем меньше длина вектора скорости, тем больше доска. чем быстрее едет автомобиль, тем ниже эта сила
             rigidbody.AddForceAtPosition(FrontLeftWheel.transform.up * .2f, FrontLeftWheel.transform.position, ForceMode.VelocityChange);
             rigidbody.AddForceAtPosition(FrontRightWheel.transform.up * .2f, FrontRightWheel.transform.position, ForceMode.VelocityChange);
-
-
-            Vector3 v3 = transform.forward;
-            v3.y = 0;
-            v3 = Vector3.Normalize(v3);
 
             BackLeftWheel.motorTorque = EngineTorque / 2;    // нагоняем скорость в направлении автомобиля
             BackRightWheel.motorTorque = EngineTorque / 2;
@@ -796,7 +785,7 @@ public class PlayerVehicle : MonoBehaviour
         float bl = 1f;
         float br = 1f;
 
-        WheelHit hit = new WheelHit();
+        WheelHit hit;
         bool grounded = FrontLeftWheel.GetGroundHit(out hit);
         if (grounded)
         {
